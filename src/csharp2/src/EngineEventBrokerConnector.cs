@@ -69,7 +69,7 @@ namespace Ixvera.IFace.Dmmiengineevent
 					9/* 1 method(s) */);
 			global::Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(toSend.Writer, 0, ch);
 			global::Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(toSend.Writer, 0, ch);
-			global::Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(toSend.Writer, 0, ch);
+			global::Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(toSend.Writer, (int)FunctionID.ENGINEEVENTBROKER__CONNECT, ch);
 
 			global::Ixvera.Proglibs.Ipc2.ByteStream receive = ch.Send(toSend, true);
 

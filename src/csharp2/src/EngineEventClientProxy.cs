@@ -50,7 +50,7 @@ namespace Ixvera.IFace.Dmmiengineevent
 						13);
 				global::Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(toSend.Writer, StubId, mConnectionHandler);
 				global::Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(toSend.Writer, mModuleId, mConnectionHandler);
-				global::Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(toSend.Writer, 3, mConnectionHandler);
+				global::Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(toSend.Writer, (int)FunctionID.ENGINEEVENTCLIENT__REMOVE_REF, mConnectionHandler);
 				global::Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(toSend.Writer, mReferenceCount, mConnectionHandler);
 				global::Ixvera.Proglibs.Ipc2.ByteStream stream = mConnectionHandler.Send(toSend, true);
 				mConnectionHandler.Free(stream);
