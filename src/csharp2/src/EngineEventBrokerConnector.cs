@@ -76,11 +76,11 @@ namespace Ixvera.IFace.Dmmiengineevent
 			IEngineEventBroker result = EngineEventBrokerMarshaller.Decode(receive.Reader, ch, brokers);
 
 			// Decode the response
-			string serverReponse = global::Ixvera.Proglibs.Ipc2.StringMarshaller.Decode(receive.Reader, ch);
+			string serverResponse = global::Ixvera.Proglibs.Ipc2.StringMarshaller.Decode(receive.Reader, ch);
 
 			ch.Free(receive);
 
-			global::Ixvera.Proglibs.Dus.Dus.Assert(serverReponse == CLIENT_VERSION, "Server version differs from client version (" + serverReponse + " != " + CLIENT_VERSION + ")", "DUS");
+			global::Ixvera.Proglibs.Dus.Dus.Assert(serverResponse == CLIENT_VERSION, "Server version differs from client version (" + serverResponse + " != " + CLIENT_VERSION + ")", "DUS");
 			return result;
 		}
 

@@ -31,7 +31,7 @@ namespace Ixvera.IFace.Dmmiengineevent
 			global::Ixvera.Proglibs.Ipc2.ByteStream retMsg = null;
 
 			// Read the module and function ID and update
-			// the data stream to that only the parameters remain
+			// the data stream so that only the parameters remain
 			global::Ixvera.Proglibs.Ipc2.ByteMarshaller.Decode(data.Reader, ch);
 			int functionID = global::Ixvera.Proglibs.Ipc2.IntMarshaller.Decode(data.Reader, ch);
 			FunctionID fId = (FunctionID)functionID;

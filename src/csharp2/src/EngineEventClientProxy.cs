@@ -89,8 +89,8 @@ namespace Ixvera.IFace.Dmmiengineevent
 
 			// The send method returns a response stream containing
 			// the result of calling the remote function.
-			global::Ixvera.Proglibs.Ipc2.ByteStream receieved = mConnectionHandler.Send(toSend, true);
-			mConnectionHandler.Free(receieved);
+			global::Ixvera.Proglibs.Ipc2.ByteStream received = mConnectionHandler.Send(toSend, true);
+			mConnectionHandler.Free(received);
 			System.GC.KeepAlive(this);
 		}
 	}
