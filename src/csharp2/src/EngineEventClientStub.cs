@@ -33,8 +33,7 @@ namespace Ixvera.IFace.Dmmiengineevent
 			// the data stream so that only the parameters remain
 			global::Ixvera.Proglibs.Ipc2.ByteMarshaller.Decode(data.Reader, ch);
 			int functionID = global::Ixvera.Proglibs.Ipc2.IntMarshaller.Decode(data.Reader, ch);
-			FunctionID fId = (FunctionID)functionID;
-			switch (fId)
+			switch ((FunctionID)functionID)
 			{
 
 				case FunctionID.ENGINEEVENTCLIENT__REMOVE_REF:
@@ -56,12 +55,9 @@ namespace Ixvera.IFace.Dmmiengineevent
 					// Call the actual function on the instance of the servers implementation.
 					Instance.MediaRejectedEvent(info);
 
-					// Determine the size of the reply stream
-					int replySize = 0;
-
 					// Allocate a stream, and marshall all out parameters
 					// as well as the functions result into the stream.
-					retMsg = ch.Allocate(replySize);
+					retMsg = ch.Allocate(0);
 					break;
 				default:
 					global::Ixvera.Proglibs.Dus.Dus.Fatal("Unsupported method: " + functionID, "DUS");

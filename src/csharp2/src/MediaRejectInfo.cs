@@ -15,8 +15,7 @@ namespace Ixvera.IFace.Dmmiengineevent
 
 		public MediaRejectInfo(MediaRejectInfo orig)
 		{
-			var tempMedia = orig.Media;
-			Media = (tempMedia == null) ? null : new Ixvera.IFace.Devicecontrol.MediaIdentifier(tempMedia);
+			Media = (orig.Media == null) ? null : new Ixvera.IFace.Devicecontrol.MediaIdentifier(orig.Media);
 			PrintMode = orig.PrintMode;
 			Reason = orig.Reason;
 			InputTray = orig.InputTray;

@@ -17,9 +17,8 @@ namespace Ixvera.IFace.Dmmiengineevent
 		}
 		public static void Encode(System.IO.BinaryWriter toSend, MediaRejectInfo item, global::Ixvera.Proglibs.Ipc2.ConnectionHandler ch, IInterfaceBrokers brokers)
 		{
-			var tempMedia = item.Media;
-			global::Ixvera.Proglibs.Dus.Dus.Assert(tempMedia != null, "Marshalling error: Non-optional element 'item.Media' in struct 'MediaRejectInfo' is null!", "DUS");
-			Ixvera.IFace.Devicecontrol.MediaIdentifierMarshaller.Encode(toSend, tempMedia, ch, brokers);
+			global::Ixvera.Proglibs.Dus.Dus.Assert(item.Media != null, "Marshalling error: Non-optional element 'item.Media' in struct 'MediaRejectInfo' is null!", "DUS");
+			Ixvera.IFace.Devicecontrol.MediaIdentifierMarshaller.Encode(toSend, item.Media, ch, brokers);
 			global::Ixvera.Proglibs.Ipc2.StringMarshaller.Encode(toSend, item.PrintMode, ch);
 			MediaRejectReasonMarshaller.Encode(toSend, item.Reason, ch);
 			global::Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(toSend, item.InputTray, ch);
