@@ -66,7 +66,7 @@ namespace Ixvera.IFace.Dmmiengineevent
 			// header
 			global::Ixvera.Proglibs.Ipc2.ByteStream toSend = ch.Allocate(
 					// header
-					9/* 1 method(s) */);
+					9/* (4+1+4) */);
 			global::Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(toSend.Writer, 0, ch);
 			global::Ixvera.Proglibs.Ipc2.ByteMarshaller.Encode(toSend.Writer, 0, ch);
 			global::Ixvera.Proglibs.Ipc2.IntMarshaller.Encode(toSend.Writer, (int)FunctionID.ENGINEEVENTBROKER__CONNECT, ch);

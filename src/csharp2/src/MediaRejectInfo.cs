@@ -88,7 +88,7 @@ namespace Ixvera.IFace.Dmmiengineevent
 			if (PrintMode != null)
 			{
 				res.Append("; print_mode=");
-				res.Append(PrintMode.ToString());
+				res.Append(PrintMode);
 			}
 			else
 			{

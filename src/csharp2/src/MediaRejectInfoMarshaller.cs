@@ -6,9 +6,7 @@ namespace Ixvera.IFace.Dmmiengineevent
 	{
 		public static int SizeOf(MediaRejectInfo value)
 		{
-			// Add 0, to suppress a warning when there aren't any struct members
-			return 0 + 
-					Ixvera.IFace.Devicecontrol.MediaIdentifierMarshaller.SizeOf(value.Media) +
+			return Ixvera.IFace.Devicecontrol.MediaIdentifierMarshaller.SizeOf(value.Media) +
 					global::Ixvera.Proglibs.Ipc2.StringMarshaller.SizeOf(value.PrintMode) +
 					MediaRejectReasonMarshaller.SizeOf(value.Reason) +
 					global::Ixvera.Proglibs.Ipc2.IntMarshaller.SizeOf(value.InputTray) +
